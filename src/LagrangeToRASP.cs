@@ -1,0 +1,418 @@
+namespace RASP
+{
+    using global::RASP.My;
+    using Microsoft.VisualBasic;
+    using Microsoft.VisualBasic.CompilerServices;
+    using System;
+    using System.Diagnostics;
+    using System.IO;
+    using System.Threading;
+    using System.Windows.Forms;
+
+    public partial class LagrangeToRASP : Form
+    {
+        private string rasp_result;
+        private int[] node_id;
+        private string[] node_value;
+        private string[] taxon_list;
+        private string[] node_list;
+
+        private void LagrangeToRASP_Load(object sender, EventArgs e)
+        {
+            Thread.CurrentThread.CurrentCulture = ModuleVAR.ci;
+            ModuleVAR.format_path();
+            My.MyProject.Computer.FileSystem.CreateDirectory(
+                ModuleVAR.root_path + @"app\temp"
+            );
+            // temp is created first so that DeleteDir has a folder to remove. It is then recreated
+            // empty, so that stale .lagrange files cannot be mistaken for progress or completion.
+            ModuleVAR.DeleteDir(ModuleVAR.root_path + @"app\temp");
+            My.MyProject.Computer.FileSystem.CreateDirectory(
+                ModuleVAR.root_path + @"app\temp"
+            );
+            OpenFileDialog dialog = new OpenFileDialog
+            {
+                Filter = "Lagrange Config File (*.py)|*.py;*.PY|ALL Files(*.*)|*.*",
+                FileName = "",
+                Multiselect = false,
+                DefaultExt = ".trees",
+                CheckFileExists = true,
+                CheckPathExists = true
+            };
+            if (dialog.ShowDialog() == DialogResult.OK)
+            {
+                File.Copy(dialog.FileName, ModuleVAR.root_path + @"app\temp\data.matrix", true);
+                StreamReader reader2 = new StreamReader(
+                    ModuleVAR.root_path + @"app\temp\data.matrix"
+                );
+                string str = "";
+                // Reading stops at end of file with a null line, which throws. The config must
+                // contain 'taxa' before 'taxon_range_data'.
+                while (!str.Replace(" ", "").StartsWith("'taxa'"))
+                {
+                    str = reader2.ReadLine();
+                }
+                int num = 0;
+                // The lines between the two keys are counted, so the 'taxa' line itself counts as
+                // 1. This count only scales the progress bar until read_lagrange resets it.
+                while (!str.Replace(" ", "").StartsWith("'taxon_range_data'"))
+                {
+                    num = checked(num + 1);
+                    str = reader2.ReadLine();
+                }
+                ModuleVAR.taxon_num = num;
+                reader2.Close();
+                Process process = new Process();
+                process.StartInfo.FileName = @"app\lagrange.exe";
+                process.StartInfo.UseShellExecute = false;
+                process.StartInfo.UseShellExecute = false;
+                process.StartInfo.WorkingDirectory =
+                    ModuleVAR.root_path + @"app\";
+                process.StartInfo.CreateNoWindow = true;
+                process.StartInfo.RedirectStandardInput = true;
+                process.StartInfo.RedirectStandardOutput = true;
+                process.StartInfo.RedirectStandardError = true;
+                process.Start();
+                this.Timer1.Enabled = true;
+            }
+        }
+        public void read_lagrange(string path) {
+            string linein;
+            checked {
+                StreamReader sr = new StreamReader(path);
+                linein = "";
+                string str2 = "";
+                rasp_result = "Lagrange result file\r\n";
+                rasp_result = rasp_result + "[TAXON]\r\n";
+                while (!str2.StartsWith("#Begin data"))
+                {
+                    str2 = sr.ReadLine();
+                }
+                string[] strArray = new string[1];
+                string[] strArray2 = new string[1];
+                str2 = sr.ReadLine();
+                do
+                {
+                    // Both arrays grow by one slot before each data line is stored, so index 0
+                    // stays empty and taxa start at 1. That matches taxon_list, which is also
+                    // 1-based.
+                    strArray2 = (string[])Microsoft.VisualBasic.CompilerServices.Utils.CopyArray(strArray2, new string[Microsoft.VisualBasic.CompilerServices.Conversions.ToInteger(
+                        Microsoft.VisualBasic.CompilerServices.Operators.AddObject(
+                            Information.UBound(strArray2, 1), 1
+                        )
+                    ) + 1]);
+                    strArray = (string[])Microsoft.VisualBasic.CompilerServices.Utils.CopyArray(strArray, new string[Microsoft.VisualBasic.CompilerServices.Conversions.ToInteger(
+                        Microsoft.VisualBasic.CompilerServices.Operators.AddObject(
+                            Information.UBound(strArray, 1), 1
+                        )
+                    ) + 1]);
+                    strArray[Information.UBound(strArray, 1)] = str2.Split(new char[] { '\t' })[0];
+                    strArray2[Information.UBound(strArray2, 1)] = str2.Split(new char[] { '\t' })[1];
+                    str2 = sr.ReadLine();
+                }
+                while (!str2.StartsWith("#End data"));
+                // After the loop, UBound equals the number of data lines read, because the seed
+                // slot is not counted. read_tree then overwrites taxon_num with the count of tips
+                // it finds in the tree.
+                ModuleVAR.taxon_num = Information.UBound(strArray, 1);
+                while (!linein.StartsWith("#Begin tree"))
+                {
+                    linein = sr.ReadLine();
+                }
+                linein = sr.ReadLine();
+                // The ")N" prefix on internal node labels is dropped before parsing, so node_list
+                // holds bare labels. Those bare labels then match the stripped labels in the
+                // result section.
+                this.read_tree(linein.Replace(")N", ")"));
+                int num3 = 1;
+                int num = ModuleVAR.taxon_num;
+                for (int i = num3; i <= num; i = checked(i + 1))
+                {
+                    // The tip name is looked up in the data block to find its range. A tip missing
+                    // from the data gives index -1, which throws.
+                    this.rasp_result = this.rasp_result + i.ToString() + "\t" + this.taxon_list[i] + "\t" + strArray2[Array.IndexOf(strArray, this.taxon_list[i])] + "\r\n";
+                }
+                int num4 = 1;
+                int num2 = ModuleVAR.taxon_num;
+                for (int i = num4; i <= num2; i = checked(i + 1))
+                {
+                    // Each tip name is swapped for its number only when it sits between tree
+                    // delimiters, so one name cannot be matched inside a longer one. The $%*
+                    // markers guard numbers that are already written from later names that are
+                    // digits or contain digits. The markers are stripped once every name has been
+                    // replaced.
+                    linein = linein.Replace("(" + this.taxon_list[i] + ",", "($%*" + i.ToString() + "$%*,");
+                    linein = linein.Replace("," + this.taxon_list[i] + ")", ",$%*" + i.ToString() + "$%*)");
+                    linein = linein.Replace("," + this.taxon_list[i] + ",", ",$%*" + i.ToString() + "$%*,");
+                    linein = linein.Replace("(" + this.taxon_list[i] + ":", "($%*" + i.ToString() + "$%*:");
+                    linein = linein.Replace("," + this.taxon_list[i] + ":", ",$%*" + i.ToString() + "$%*:");
+                    linein = linein.Replace("," + this.taxon_list[i] + ":", ",$%*" + i.ToString() + "$%*:");
+                }
+                linein = linein.Replace("$%*", "");
+                this.rasp_result = this.rasp_result + "[TREE]\r\nTree=" + linein + "\r\n";
+                // There is one slot per internal node, indexed by the position returned from
+                // node_list.
+                this.node_id = new int[ModuleVAR.taxon_num - 1 + 1];
+                this.node_value = new string[ModuleVAR.taxon_num - 1 + 1];
+                this.rasp_result = this.rasp_result + "[RESULT]\r\nLagrange results:\r\n";
+                while (!linein.StartsWith("#Begin result"))
+                {
+                    linein = sr.ReadLine();
+                }
+                do
+                {
+                    if (linein.ToUpper().StartsWith("Ancestral states".ToUpper()))
+                    {
+                        // The third space-separated word names the node, with "N" and ":"
+                        // stripped. It is looked up in node_list, which read_tree built from the
+                        // same tree, so the index ties these results to that tree's internal node
+                        // order. A node that is not found gives -1.
+                        int taxonNum = Array.IndexOf(this.node_list, linein.Split(new char[] { ' ' })[2].Replace("N", "").Replace(":", ""));
+                        linein = sr.ReadLine();
+                        string[] strArray4 = new string[1];
+                        float[] numArray = new float[1];
+                        do
+                        {
+                            strArray4 = (string[])Microsoft.VisualBasic.CompilerServices.Utils.CopyArray(strArray4, new string[Microsoft.VisualBasic.CompilerServices.Conversions.ToInteger(
+                            Microsoft.VisualBasic.CompilerServices.Operators.AddObject(
+                            Information.UBound(strArray4, 1), 1
+                                )
+                            ) + 1]);
+                            numArray = (float[])Microsoft.VisualBasic.CompilerServices.Utils.CopyArray(numArray, new float[Microsoft.VisualBasic.CompilerServices.Conversions.ToInteger(
+                            Microsoft.VisualBasic.CompilerServices.Operators.AddObject(
+                            Information.UBound(numArray, 1), 1
+                                )
+                            ) + 1]);
+                            strArray4[Information.UBound(strArray4, 1)] = linein.Split(new char[] { ' ' })[0];
+                            // Each state line is split on single spaces: field 0 is the range and
+                            // field 1 its probability, scaled to a percentage, so 0.4321 becomes
+                            // 43.21. Val reads only the leading number and returns 0 for text it
+                            // cannot parse.
+                            numArray[Information.UBound(numArray, 1)] = (float)(Conversion.Val(linein.Split(new char[] { ' ' })[1]) * 100.0);
+                            linein = sr.ReadLine();
+                        }
+                        while (Microsoft.VisualBasic.CompilerServices.Operators.CompareString(linein, "", false) != 0);
+                        // The paired sort reorders the range names by ascending probability so
+                        // that names and numbers stay aligned. The second sort leaves the already
+                        // sorted probabilities unchanged.
+                        Array.Sort<float, string>(numArray, strArray4);
+                        Array.Sort<float>(numArray);
+                        int left = 1;
+                        int right = Information.UBound(numArray, 1);
+                        // Slot 0 is the empty seed element, so after sorting it sits among the
+                        // values. Counting i from 1 to UBound walks the array from the end,
+                        // highest probability first. With values {0, 10, 60, 30} sorted to {0, 10,
+                        // 30, 60}, it emits 60, 30, 10 and skips the 0.
+                        for (int i = left; i <= right; i = checked(i + 1))
+                        {
+                            this.node_value[taxonNum] = this.node_value[taxonNum] + " " + strArray4[strArray4.Length - i] + " ";
+                            this.node_value[taxonNum] = this.node_value[taxonNum] + numArray[numArray.Length - i].ToString("F2");
+                        }
+                    }
+                    linein = sr.ReadLine();
+                }
+                while (linein != null);
+                sr.Close();
+            }
+        }
+
+        public void read_tree(string treeline) {
+            checked {
+                int index;
+                // Parsing starts at the first "(" and removes ";". Anything before the first
+                // parenthesis, such as a tree name, is ignored.
+                string s = treeline.Substring(treeline.IndexOf("("), treeline.Length - treeline.IndexOf("(")).Replace(";", "");
+                string str2 = "";
+                bool flag2 = false;
+                bool flag3 = false;
+                string str3 = "";
+                var text = s;
+                index = 0;
+                var length = text.Length;
+            // This first pass keeps the text from each ")" up to the next ":", which is the
+            // internal node label. Splitting on ")" puts the labels in the order their clades
+            // close.
+            while (index < length)
+            {
+                var ch = text[index];
+                if (Microsoft.VisualBasic.CompilerServices.Operators.CompareString(Conversions.ToString(ch), ")", false) == 0)
+                    flag2 = true;
+
+                if (Microsoft.VisualBasic.CompilerServices.Operators.CompareString(Conversions.ToString(ch), ":", false) == 0)
+                    flag2 = false;
+                if (flag2)
+                    str3 += Conversions.ToString(ch);
+                index++;
+            }
+            this.node_list = str3.Split(new char[] { ')' });
+            flag2 = false;
+            var text2 = s;
+            index = 0;
+            int length2 = text2.Length;
+            // This second pass drops branch lengths from ":" to the next delimiter. It also drops
+            // node labels after ")", and keeps the parentheses, commas and tip names.
+            while (index < length2)
+            {
+                char ch2 = text2[index];
+                if (Microsoft.VisualBasic.CompilerServices.Operators.CompareString(Conversions.ToString(ch2), ":", false) == 0)
+                {
+                    flag2 = true;
+                }
+                if (Microsoft.VisualBasic.CompilerServices.Operators.CompareString(Conversions.ToString(ch2), ",", false) == 0 | Microsoft.VisualBasic.CompilerServices.Operators.CompareString(Conversions.ToString(ch2), "(", false) == 0 | Microsoft.VisualBasic.CompilerServices.Operators.CompareString(Conversions.ToString(ch2), ")", false) == 0)
+                {
+                    flag2 = false;
+                }
+                if (Microsoft.VisualBasic.CompilerServices.Operators.CompareString(Conversions.ToString(ch2), ")", false) == 0)
+                {
+                    str2 = str2 + ch2.ToString();
+                    flag2 = true;
+                }
+                if (!flag2)
+                {
+                    str2 = str2 + ch2.ToString();
+                }
+                index++;
+            }
+            // The tip count is the number of commas plus one. This holds only for a fully
+            // bifurcating tree, for example 3 commas for 4 tips.
+            ModuleVAR.taxon_num = str2.Length - str2.Replace(",", "").Length + 1;
+            this.taxon_list = new string[ModuleVAR.taxon_num + 1];
+            int num3 = 1;
+            flag2 = true;
+            s = str2;
+            str2 = "";
+            var text3 = s;
+            index = 0;
+            int length3 = text3.Length;
+            while (index < length3)
+            {
+                var ch3 = text3[index];
+                if ((Microsoft.VisualBasic.CompilerServices.Operators.CompareString(Conversions.ToString(ch3), ",", false) == 0 | Microsoft.VisualBasic.CompilerServices.Operators.CompareString(Conversions.ToString(ch3), "(", false) == 0 | Microsoft.VisualBasic.CompilerServices.Operators.CompareString(Conversions.ToString(ch3), ")", false) == 0) |
+                    Microsoft.VisualBasic.CompilerServices.Operators.CompareString(Conversions.ToString(ch3), ")", false) == 0)
+                {
+                    // A delimiter closes a name only if name characters came just before it. Each
+                    // tip name's end is marked with its running number, and that number is also
+                    // the taxon_list slot its characters went into.
+                    if (!flag2)
+                    {
+                        str2 = str2 + num3.ToString();
+                        str2 = str2 + ch3.ToString();
+                        num3 = checked(num3 + 1);
+                    }
+                    else
+                    {
+                        str2 = str2 + ch3.ToString();
+                    }
+                    flag2 = true;
+                }
+                else
+                {
+                    this.taxon_list[num3] += ch3.ToString();
+                    flag2 = false;
+                }
+                index++;
+            }
+        }
+    }
+
+        private void Timer1_Tick(object sender, EventArgs e)
+        {
+            // The appearance of e.lagrange in temp is taken as the signal that the run is done and
+            // results.txt is complete.
+            if (File.Exists(ModuleVAR.root_path + @"app\temp\e.lagrange"))
+            {
+                this.read_lagrange(ModuleVAR.root_path + @"app\temp\results.txt");
+                int num3 = 1;
+                checked
+                {
+                    int num = ModuleVAR.taxon_num - 1;
+                    for (int i = num3; i <= num; i = checked(i + 1))
+                    {
+                        // Nodes are numbered from taxon_num + 1, after the tips. A tree with n
+                        // tips has n - 1 internal nodes.
+                        this.rasp_result = this.rasp_result + "node " + (i + ModuleVAR.taxon_num).ToString() + " (LR):" + this.node_value[i] + "\r\n";
+                    }
+                    StreamWriter writer2 = new StreamWriter(ModuleVAR.root_path + @"app\temp\rasp_results.txt");
+                    writer2.Write(this.rasp_result);
+                    writer2.Close();
+                    this.ProgressBar1.Value = 0;
+                    // The timer is stopped before the blocking save dialog opens, so that further
+                    // ticks cannot parse the results again.
+                    this.Timer1.Enabled = false;
+                    SaveFileDialog dialog = new SaveFileDialog
+                    {
+                        Filter = "Text File (*.txt)|*.txt;*.TXT|ALL Files(*.*)|*.*",
+                        FileName = "",
+                        DefaultExt = ".txt",
+                        CheckFileExists = false,
+                        CheckPathExists = true
+                    };
+                    if (dialog.ShowDialog() == DialogResult.OK)
+                    {
+                        File.Copy(ModuleVAR.root_path + @"app\temp\rasp_results.txt", dialog.FileName, true);
+                        Interaction.MsgBox("Save Successfully!", MsgBoxStyle.Information, null);
+                    }
+                }
+            }
+            else
+            {
+                int num = 0;
+                // This finds the first missing n.lagrange, treating how many exist as progress.
+                // The progress value exceeds 100 and throws if the files outnumber taxon_num.
+                do
+                {
+                    num = checked(num + 1);
+                }
+                while (File.Exists(ModuleVAR.root_path + @"app\temp\" + num.ToString() + ".lagrange"));
+                this.ProgressBar1.Value = checked((int)Math.Round((double)((100 * num) / (double)ModuleVAR.taxon_num)));
+            }
+        }
+
+        private void OpenToolStripMenuItem_Click(object sender, EventArgs e)
+        {
+            My.MyProject.Computer.FileSystem.CreateDirectory(
+                ModuleVAR.root_path + @"app\temp"
+            );
+            ModuleVAR.DeleteDir(ModuleVAR.root_path + @"app\temp");
+            My.MyProject.Computer.FileSystem.CreateDirectory(
+                ModuleVAR.root_path + @"app\temp"
+            );
+            OpenFileDialog dialog = new OpenFileDialog
+            {
+                Filter = "Lagrange Config File (*.py)|*.py;*.PY|ALL Files(*.*)|*.*",
+                FileName = "",
+                Multiselect = false,
+                DefaultExt = ".trees",
+                CheckFileExists = true,
+                CheckPathExists = true
+            };
+            if (dialog.ShowDialog() == DialogResult.OK)
+            {
+                File.Copy(dialog.FileName, ModuleVAR.root_path + @"app\temp\data.matrix", true);
+                StreamReader reader2 = new StreamReader(ModuleVAR.root_path + @"app\temp\data.matrix");
+                string str = "";
+                while (!str.Replace(" ", "").StartsWith("'taxa'"))
+                {
+                    str = reader2.ReadLine();
+                }
+                int num = 0;
+                while (!str.Replace(" ", "").StartsWith("'taxon_range_data'"))
+                {
+                    num = checked(num + 1);
+                    str = reader2.ReadLine();
+                }
+                ModuleVAR.taxon_num = num;
+                reader2.Close();
+                Process process = new Process();
+                process.StartInfo.FileName = @"app\lagrange.exe";
+                process.StartInfo.UseShellExecute = false;
+                process.StartInfo.UseShellExecute = false;
+                process.StartInfo.WorkingDirectory =
+                    ModuleVAR.root_path + @"app\";
+                process.Start();
+                this.ProgressBar1.Value = 0;
+                this.Timer1.Enabled = true;
+            }
+        }
+    }
+}
