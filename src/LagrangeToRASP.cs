@@ -63,11 +63,11 @@ namespace RASP
                 ModuleVAR.taxon_num = num;
                 reader2.Close();
                 Process process = new Process();
-                process.StartInfo.FileName = @"app\lagrange.exe";
+                process.StartInfo.FileName = Path.Combine(ModuleVAR.root_path, "app", "lagrange.exe");
                 process.StartInfo.UseShellExecute = false;
                 process.StartInfo.UseShellExecute = false;
                 process.StartInfo.WorkingDirectory =
-                    ModuleVAR.root_path + @"app\";
+                    Path.Combine(ModuleVAR.root_path, "app");
                 process.StartInfo.CreateNoWindow = true;
                 process.StartInfo.RedirectStandardInput = true;
                 process.StartInfo.RedirectStandardOutput = true;
@@ -404,11 +404,11 @@ namespace RASP
                 ModuleVAR.taxon_num = num;
                 reader2.Close();
                 Process process = new Process();
-                process.StartInfo.FileName = @"app\lagrange.exe";
+                process.StartInfo.FileName = Path.Combine(ModuleVAR.root_path, "app", "lagrange.exe");
                 process.StartInfo.UseShellExecute = false;
                 process.StartInfo.UseShellExecute = false;
                 process.StartInfo.WorkingDirectory =
-                    ModuleVAR.root_path + @"app\";
+                    Path.Combine(ModuleVAR.root_path, "app");
                 process.Start();
                 this.ProgressBar1.Value = 0;
                 this.Timer1.Enabled = true;

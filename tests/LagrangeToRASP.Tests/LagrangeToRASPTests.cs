@@ -4,7 +4,9 @@ namespace RASP.Tests
     using System.Collections.Generic;
     using System.IO;
     using System.Linq;
+    using System.Threading;
     using System.Windows.Forms;
+    using Timer = System.Windows.Forms.Timer;
     using Xunit;
 
     public class LagrangeToRASPTests
@@ -24,6 +26,81 @@ namespace RASP.Tests
             }
             Assert.Empty(Directory.GetFileSystemEntries(Temp));
             form.Close();
+        }
+
+        [Fact]
+        public void Run_ExampleConfigIsAnalysedConvertedAndSaved()
+        {
+            string saved = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".txt");
+            LagrangeToRASP form = new LagrangeToRASP();
+            using (Prompts prompts = new Prompts(form, Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "example.py"), saved))
+            {
+                form.Show();
+                Pump(() => prompts.Seen.Count == 3);
+            }
+            form.Close();
+            Assert.Equal(
+                "Lagrange result file\r\n[TAXON]\r\n1\tAlpha\tA\r\n2\tBeta\tA\r\n3\tGamma\tAB\r\n4\tDelta\tAB\r\n5\tEpsilon\tA\r\n" +
+                "[TREE]\r\nTree=((1:1,2:1)N6:2,((3:1,4:1)N7:1,5:2)N8:1)N9;\r\n[RESULT]\r\nLagrange results:\r\n" +
+                "node 6 (LR): A 100.00\r\nnode 7 (LR): AB 100.00\r\nnode 8 (LR): AB 66.67 A 33.33\r\nnode 9 (LR): A 60.00 AB 40.00\r\n",
+                File.ReadAllText(saved));
+            File.Delete(saved);
+        }
+
+        [Fact]
+        public void Tick_BeforeTheEndFile_SetsProgressFromTheLagrangeFiles()
+        {
+            LagrangeToRASP form = new LagrangeToRASP();
+            ResetTemp();
+            File.WriteAllText(Path.Combine(Temp, "1.lagrange"), "");
+            File.WriteAllText(Path.Combine(Temp, "2.lagrange"), "");
+            ModuleVAR.taxon_num = 4;
+            form.Timer1.Enabled = true;
+            Pump(() => form.ProgressBar1.Value != 0);
+            form.Timer1.Enabled = false;
+            Assert.Equal(75, form.ProgressBar1.Value);
+        }
+
+        [Fact]
+        public void Tick_AtTheEndFile_NumbersTipsInTreeOrderAndNodesAsCladesCloseWithRangesHighestFirst()
+        {
+            LagrangeToRASP form = new LagrangeToRASP();
+            ResetTemp();
+            File.WriteAllText(Path.Combine(Temp, "results.txt"),
+                "#Begin data\nC\tB\nA\tA\nB\tAB\nD\tA\n#End data\n#Begin tree\n((A:1,(B:1,C:1)N5:1)N6:1,D:2)N7;\n" +
+                "#Begin result\nAncestral states N7:\nB 0.1\nAB 0.6\nA 0.3\n\nAncestral states N5:\nAB 0.75\nB 0.25\n\n" +
+                "Ancestral states N6:\nA 0.2\nAB 0.8\n\n");
+            File.WriteAllText(Path.Combine(Temp, "e.lagrange"), "");
+            using (Prompts prompts = new Prompts(form))
+            {
+                form.Timer1.Enabled = true;
+                Pump(() => prompts.Seen.Count == 1);
+            }
+            Assert.Equal(
+                "Lagrange result file\r\n[TAXON]\r\n1\tA\tA\r\n2\tB\tAB\r\n3\tC\tB\r\n4\tD\tA\r\n" +
+                "[TREE]\r\nTree=((1:1,(2:1,3:1)N5:1)N6:1,4:2)N7;\r\n[RESULT]\r\nLagrange results:\r\n" +
+                "node 5 (LR): AB 75.00 B 25.00\r\nnode 6 (LR): AB 80.00 A 20.00\r\nnode 7 (LR): AB 60.00 A 30.00 B 10.00\r\n",
+                File.ReadAllText(Path.Combine(Temp, "rasp_results.txt")));
+        }
+
+        private static void ResetTemp()
+        {
+            ModuleVAR.format_path();
+            if (Directory.Exists(Temp))
+            {
+                Directory.Delete(Temp, true);
+            }
+            Directory.CreateDirectory(Temp);
+        }
+
+        private static void Pump(Func<bool> done)
+        {
+            DateTime end = DateTime.Now.AddSeconds(30);
+            while (!done() && DateTime.Now < end)
+            {
+                Application.DoEvents();
+                Thread.Sleep(10);
+            }
         }
 
         // Answers the modal prompts that the form opens, in turn: a path fills a file prompt and
