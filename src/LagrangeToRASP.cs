@@ -73,6 +73,8 @@ namespace RASP
                 process.StartInfo.RedirectStandardOutput = true;
                 process.StartInfo.RedirectStandardError = true;
                 process.Start();
+                process.BeginOutputReadLine();
+                process.BeginErrorReadLine();
                 this.Timer1.Enabled = true;
             }
         }

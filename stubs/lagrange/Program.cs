@@ -1,7 +1,8 @@
 // Stand-in for the Lagrange analysis program, which no registry serves. It does not do the
 // likelihood reconstruction of ancestral ranges: each internal node's ranges get the share of that
 // node's descendant tips that have them. It reads and writes the files the form uses, in the form's
-// layout, run with the app folder as its working folder.
+// layout, run with the app folder as its working folder, and reports each node's result on its
+// console.
 namespace LagrangeStub
 {
     using System;
@@ -83,13 +84,16 @@ namespace LagrangeStub
                 writer.WriteLine("#Begin result");
                 for (int i = 0; i < nodes.Count; i++)
                 {
-                    writer.WriteLine("Ancestral states N" + (taxa.Length + i + 1) + ":");
+                    StringBuilder node = new StringBuilder();
+                    node.AppendLine("Ancestral states N" + (taxa.Length + i + 1) + ":");
                     foreach (IGrouping<string, string> range in nodes[i].GroupBy(tip => ranges[tip]))
                     {
                         double share = (double)range.Count() / nodes[i].Count;
-                        writer.WriteLine(range.Key + " " + share.ToString("0.######", CultureInfo.InvariantCulture));
+                        node.AppendLine(range.Key + " " + share.ToString("0.######", CultureInfo.InvariantCulture));
                     }
-                    writer.WriteLine();
+                    node.AppendLine();
+                    Console.Write(node);
+                    writer.Write(node);
                     writer.Flush();
                     File.Create(Path.Combine("temp", (i + 1) + ".lagrange")).Close();
                 }

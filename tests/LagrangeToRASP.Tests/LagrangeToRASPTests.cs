@@ -48,6 +48,34 @@ namespace RASP.Tests
         }
 
         [Fact]
+        public void Run_AnalysisPrintingMoreThanThePipeHolds_EndsBeforeAnyCollectionAndIsSaved()
+        {
+            // 500 taxa in all 15 ranges of four areas: the analysis prints far more than the 64 KB a
+            // pipe holds. Left unread, the pipe stalls it until a garbage collection closes the pipe.
+            string[] taxa = Enumerable.Range(1, 500).Select(i => "t" + i).ToArray();
+            string tree = taxa.Skip(1).Aggregate(taxa[0], (clade, tip) => "(" + clade + ":1," + tip + ":1)");
+            string config = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".py");
+            File.WriteAllText(config, "data = {\n 'area_labels': ['A', 'B', 'C', 'D'],\n 'newick_trees': [{'name': 'Tree0', 'newick': '" + tree + ";'}],\n" +
+                " 'taxa': [" + string.Join(",\n", taxa.Select(t => "'" + t + "'")) + "],\n" +
+                " 'taxon_range_data': {" + string.Join(",\n", taxa.Select((t, i) => "'" + t + "': (" + string.Join(", ", Enumerable.Range(0, 4).Where(a => (i % 15 + 1 & 1 << a) != 0)) + ",)")) + "}}\n");
+            string saved = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".txt");
+            LagrangeToRASP form = new LagrangeToRASP();
+            using (Prompts prompts = new Prompts(form, config, saved))
+            {
+                GC.Collect();
+                form.Show();
+                int collections = GC.CollectionCount(0);
+                Pump(() => File.Exists(Path.Combine(Temp, "e.lagrange")) || GC.CollectionCount(0) != collections);
+                Assert.True(File.Exists(Path.Combine(Temp, "e.lagrange")));
+                Pump(() => prompts.Seen.Count == 3);
+            }
+            form.Close();
+            Assert.Equal(499, File.ReadAllLines(saved).Count(line => line.StartsWith("node ")));
+            File.Delete(config);
+            File.Delete(saved);
+        }
+
+        [Fact]
         public void Tick_BeforeTheEndFile_SetsProgressFromTheLagrangeFiles()
         {
             LagrangeToRASP form = new LagrangeToRASP();
