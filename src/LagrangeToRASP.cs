@@ -42,7 +42,7 @@ namespace RASP
             if (dialog.ShowDialog() == DialogResult.OK)
             {
                 File.Copy(dialog.FileName, ModuleVAR.root_path + @"app\temp\data.matrix", true);
-                StreamReader reader2 = new StreamReader(
+                using StreamReader reader2 = new StreamReader(
                     ModuleVAR.root_path + @"app\temp\data.matrix"
                 );
                 string str = "";
@@ -81,7 +81,7 @@ namespace RASP
         public void read_lagrange(string path) {
             string linein;
             checked {
-                StreamReader sr = new StreamReader(path);
+                using StreamReader sr = new StreamReader(path);
                 linein = "";
                 string str2 = "";
                 rasp_result = "Lagrange result file\r\n";
@@ -323,6 +323,9 @@ namespace RASP
             // results.txt is complete.
             if (File.Exists(ModuleVAR.root_path + @"app\temp\e.lagrange"))
             {
+                // The timer is stopped before the results are parsed, so that further ticks cannot
+                // parse them again, neither after a parse that throws nor during the save dialog.
+                this.Timer1.Enabled = false;
                 this.read_lagrange(ModuleVAR.root_path + @"app\temp\results.txt");
                 int num3 = 1;
                 checked
@@ -338,9 +341,6 @@ namespace RASP
                     writer2.Write(this.rasp_result);
                     writer2.Close();
                     this.ProgressBar1.Value = 0;
-                    // The timer is stopped before the blocking save dialog opens, so that further
-                    // ticks cannot parse the results again.
-                    this.Timer1.Enabled = false;
                     SaveFileDialog dialog = new SaveFileDialog
                     {
                         Filter = "Text File (*.txt)|*.txt;*.TXT|ALL Files(*.*)|*.*",
@@ -360,13 +360,13 @@ namespace RASP
             {
                 int num = 0;
                 // This finds the first missing n.lagrange, treating how many exist as progress.
-                // The progress value exceeds 100 and throws if the files outnumber taxon_num.
+                // The progress value stops at 100 if the files outnumber taxon_num.
                 do
                 {
                     num = checked(num + 1);
                 }
                 while (File.Exists(ModuleVAR.root_path + @"app\temp\" + num.ToString() + ".lagrange"));
-                this.ProgressBar1.Value = checked((int)Math.Round((double)((100 * num) / (double)ModuleVAR.taxon_num)));
+                this.ProgressBar1.Value = Math.Min(100, checked((int)Math.Round((double)((100 * num) / (double)ModuleVAR.taxon_num))));
             }
         }
 
@@ -391,7 +391,7 @@ namespace RASP
             if (dialog.ShowDialog() == DialogResult.OK)
             {
                 File.Copy(dialog.FileName, ModuleVAR.root_path + @"app\temp\data.matrix", true);
-                StreamReader reader2 = new StreamReader(ModuleVAR.root_path + @"app\temp\data.matrix");
+                using StreamReader reader2 = new StreamReader(ModuleVAR.root_path + @"app\temp\data.matrix");
                 string str = "";
                 while (!str.Replace(" ", "").StartsWith("'taxa'"))
                 {

@@ -87,6 +87,12 @@ namespace RASP.Tests
             Pump(() => form.ProgressBar1.Value != 0);
             form.Timer1.Enabled = false;
             Assert.Equal(75, form.ProgressBar1.Value);
+            // A config whose taxa list is on one line counts as one taxon: the bar stops at full.
+            ModuleVAR.taxon_num = 1;
+            form.Timer1.Enabled = true;
+            Pump(() => form.ProgressBar1.Value != 75);
+            form.Timer1.Enabled = false;
+            Assert.Equal(100, form.ProgressBar1.Value);
         }
 
         [Fact]
