@@ -48,10 +48,11 @@ namespace RASP.Tests
         }
 
         [Fact]
-        public void Run_AnalysisPrintingMoreThanThePipeHolds_EndsBeforeAnyCollectionAndIsSaved()
+        public void Run_AnalysisPrintingMoreThanThePipeHolds_EndsWhileNoCollectionCanCloseThePipeAndIsSaved()
         {
             // 500 taxa in all 15 ranges of four areas: the analysis prints far more than the 64 KB a
-            // pipe holds. Left unread, the pipe stalls it until a garbage collection closes the pipe.
+            // pipe holds. Left unread, the pipe stalls it until a finalizer closes the pipe, so the
+            // finalizer thread is held until the run has ended.
             string[] taxa = Enumerable.Range(1, 500).Select(i => "t" + i).ToArray();
             string tree = taxa.Skip(1).Aggregate(taxa[0], (clade, tip) => "(" + clade + ":1," + tip + ":1)");
             string config = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".py");
@@ -62,11 +63,22 @@ namespace RASP.Tests
             LagrangeToRASP form = new LagrangeToRASP();
             using (Prompts prompts = new Prompts(form, config, saved))
             {
-                GC.Collect();
-                form.Show();
-                int collections = GC.CollectionCount(0);
-                Pump(() => File.Exists(Path.Combine(Temp, "e.lagrange")) || GC.CollectionCount(0) != collections);
-                Assert.True(File.Exists(Path.Combine(Temp, "e.lagrange")));
+                do
+                {
+                    new FinalizerHold();
+                    GC.Collect();
+                }
+                while (!FinalizerHold.Held.WaitOne(100));
+                try
+                {
+                    form.Show();
+                    Pump(() => File.Exists(Path.Combine(Temp, "e.lagrange")));
+                    Assert.True(File.Exists(Path.Combine(Temp, "e.lagrange")));
+                }
+                finally
+                {
+                    FinalizerHold.Release.Set();
+                }
                 Pump(() => prompts.Seen.Count == 3);
             }
             form.Close();
@@ -134,6 +146,18 @@ namespace RASP.Tests
             {
                 Application.DoEvents();
                 Thread.Sleep(10);
+            }
+        }
+
+        // Once collected, keeps the finalizer thread waiting until released.
+        private sealed class FinalizerHold
+        {
+            public static readonly ManualResetEvent Held = new ManualResetEvent(false), Release = new ManualResetEvent(false);
+
+            ~FinalizerHold()
+            {
+                Held.Set();
+                Release.WaitOne();
             }
         }
 
