@@ -42,29 +42,28 @@ namespace RASP
             if (dialog.ShowDialog() == DialogResult.OK)
             {
                 File.Copy(dialog.FileName, ModuleVAR.root_path + @"app\temp\data.matrix", true);
-                using StreamReader reader2 = new StreamReader(
+                using StreamReader reader = new StreamReader(
                     ModuleVAR.root_path + @"app\temp\data.matrix"
                 );
-                string str = "";
+                string line = "";
                 // Reading stops at end of file with a null line, which throws. The config must
                 // contain 'taxa' before 'taxon_range_data'.
-                while (!str.Replace(" ", "").StartsWith("'taxa'"))
+                while (!line.Replace(" ", "").StartsWith("'taxa'"))
                 {
-                    str = reader2.ReadLine();
+                    line = reader.ReadLine();
                 }
-                int num = 0;
+                int taxonCount = 0;
                 // The lines between the two keys are counted, so the 'taxa' line itself counts as
                 // 1. This count only scales the progress bar until read_lagrange resets it.
-                while (!str.Replace(" ", "").StartsWith("'taxon_range_data'"))
+                while (!line.Replace(" ", "").StartsWith("'taxon_range_data'"))
                 {
-                    num = checked(num + 1);
-                    str = reader2.ReadLine();
+                    taxonCount = checked(taxonCount + 1);
+                    line = reader.ReadLine();
                 }
-                ModuleVAR.taxon_num = num;
-                reader2.Close();
+                ModuleVAR.taxon_num = taxonCount;
+                reader.Close();
                 Process process = new Process();
                 process.StartInfo.FileName = Path.Combine(ModuleVAR.root_path, "app", "lagrange.exe");
-                process.StartInfo.UseShellExecute = false;
                 process.StartInfo.UseShellExecute = false;
                 process.StartInfo.WorkingDirectory =
                     Path.Combine(ModuleVAR.root_path, "app");
@@ -391,23 +390,22 @@ namespace RASP
             if (dialog.ShowDialog() == DialogResult.OK)
             {
                 File.Copy(dialog.FileName, ModuleVAR.root_path + @"app\temp\data.matrix", true);
-                using StreamReader reader2 = new StreamReader(ModuleVAR.root_path + @"app\temp\data.matrix");
-                string str = "";
-                while (!str.Replace(" ", "").StartsWith("'taxa'"))
+                using StreamReader reader = new StreamReader(ModuleVAR.root_path + @"app\temp\data.matrix");
+                string line = "";
+                while (!line.Replace(" ", "").StartsWith("'taxa'"))
                 {
-                    str = reader2.ReadLine();
+                    line = reader.ReadLine();
                 }
-                int num = 0;
-                while (!str.Replace(" ", "").StartsWith("'taxon_range_data'"))
+                int taxonCount = 0;
+                while (!line.Replace(" ", "").StartsWith("'taxon_range_data'"))
                 {
-                    num = checked(num + 1);
-                    str = reader2.ReadLine();
+                    taxonCount = checked(taxonCount + 1);
+                    line = reader.ReadLine();
                 }
-                ModuleVAR.taxon_num = num;
-                reader2.Close();
+                ModuleVAR.taxon_num = taxonCount;
+                reader.Close();
                 Process process = new Process();
                 process.StartInfo.FileName = Path.Combine(ModuleVAR.root_path, "app", "lagrange.exe");
-                process.StartInfo.UseShellExecute = false;
                 process.StartInfo.UseShellExecute = false;
                 process.StartInfo.WorkingDirectory =
                     Path.Combine(ModuleVAR.root_path, "app");
