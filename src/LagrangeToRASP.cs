@@ -82,40 +82,32 @@ namespace RASP
             checked {
                 using StreamReader sr = new StreamReader(path);
                 linein = "";
-                string str2 = "";
+                string dataLine = "";
                 rasp_result = "Lagrange result file\r\n";
                 rasp_result = rasp_result + "[TAXON]\r\n";
-                while (!str2.StartsWith("#Begin data"))
+                while (!dataLine.StartsWith("#Begin data"))
                 {
-                    str2 = sr.ReadLine();
+                    dataLine = sr.ReadLine();
                 }
-                string[] strArray = new string[1];
-                string[] strArray2 = new string[1];
-                str2 = sr.ReadLine();
+                string[] dataTaxa = new string[1];
+                string[] dataRanges = new string[1];
+                dataLine = sr.ReadLine();
                 do
                 {
                     // Both arrays grow by one slot before each data line is stored, so index 0
                     // stays empty and taxa start at 1. That matches taxon_list, which is also
                     // 1-based.
-                    strArray2 = (string[])Microsoft.VisualBasic.CompilerServices.Utils.CopyArray(strArray2, new string[Microsoft.VisualBasic.CompilerServices.Conversions.ToInteger(
-                        Microsoft.VisualBasic.CompilerServices.Operators.AddObject(
-                            Information.UBound(strArray2, 1), 1
-                        )
-                    ) + 1]);
-                    strArray = (string[])Microsoft.VisualBasic.CompilerServices.Utils.CopyArray(strArray, new string[Microsoft.VisualBasic.CompilerServices.Conversions.ToInteger(
-                        Microsoft.VisualBasic.CompilerServices.Operators.AddObject(
-                            Information.UBound(strArray, 1), 1
-                        )
-                    ) + 1]);
-                    strArray[Information.UBound(strArray, 1)] = str2.Split(new char[] { '\t' })[0];
-                    strArray2[Information.UBound(strArray2, 1)] = str2.Split(new char[] { '\t' })[1];
-                    str2 = sr.ReadLine();
+                    dataRanges = (string[])Utils.CopyArray(dataRanges, new string[Information.UBound(dataRanges, 1) + 2]);
+                    dataTaxa = (string[])Utils.CopyArray(dataTaxa, new string[Information.UBound(dataTaxa, 1) + 2]);
+                    dataTaxa[Information.UBound(dataTaxa, 1)] = dataLine.Split(new char[] { '\t' })[0];
+                    dataRanges[Information.UBound(dataRanges, 1)] = dataLine.Split(new char[] { '\t' })[1];
+                    dataLine = sr.ReadLine();
                 }
-                while (!str2.StartsWith("#End data"));
+                while (!dataLine.StartsWith("#End data"));
                 // After the loop, UBound equals the number of data lines read, because the seed
                 // slot is not counted. read_tree then overwrites taxon_num with the count of tips
                 // it finds in the tree.
-                ModuleVAR.taxon_num = Information.UBound(strArray, 1);
+                ModuleVAR.taxon_num = Information.UBound(dataTaxa, 1);
                 while (!linein.StartsWith("#Begin tree"))
                 {
                     linein = sr.ReadLine();
@@ -125,17 +117,13 @@ namespace RASP
                 // holds bare labels. Those bare labels then match the stripped labels in the
                 // result section.
                 this.read_tree(linein.Replace(")N", ")"));
-                int num3 = 1;
-                int num = ModuleVAR.taxon_num;
-                for (int i = num3; i <= num; i = checked(i + 1))
+                for (int i = 1; i <= ModuleVAR.taxon_num; i++)
                 {
                     // The tip name is looked up in the data block to find its range. A tip missing
                     // from the data gives index -1, which throws.
-                    this.rasp_result = this.rasp_result + i.ToString() + "\t" + this.taxon_list[i] + "\t" + strArray2[Array.IndexOf(strArray, this.taxon_list[i])] + "\r\n";
+                    this.rasp_result = this.rasp_result + i.ToString() + "\t" + this.taxon_list[i] + "\t" + dataRanges[Array.IndexOf(dataTaxa, this.taxon_list[i])] + "\r\n";
                 }
-                int num4 = 1;
-                int num2 = ModuleVAR.taxon_num;
-                for (int i = num4; i <= num2; i = checked(i + 1))
+                for (int i = 1; i <= ModuleVAR.taxon_num; i++)
                 {
                     // Each tip name is swapped for its number only when it sits between tree
                     // delimiters, so one name cannot be matched inside a longer one. The $%*
@@ -168,46 +156,36 @@ namespace RASP
                         // stripped. It is looked up in node_list, which read_tree built from the
                         // same tree, so the index ties these results to that tree's internal node
                         // order. A node that is not found gives -1.
-                        int taxonNum = Array.IndexOf(this.node_list, linein.Split(new char[] { ' ' })[2].Replace("N", "").Replace(":", ""));
+                        int nodeIndex = Array.IndexOf(this.node_list, linein.Split(new char[] { ' ' })[2].Replace("N", "").Replace(":", ""));
                         linein = sr.ReadLine();
-                        string[] strArray4 = new string[1];
-                        float[] numArray = new float[1];
+                        string[] stateRanges = new string[1];
+                        float[] stateProbabilities = new float[1];
                         do
                         {
-                            strArray4 = (string[])Microsoft.VisualBasic.CompilerServices.Utils.CopyArray(strArray4, new string[Microsoft.VisualBasic.CompilerServices.Conversions.ToInteger(
-                            Microsoft.VisualBasic.CompilerServices.Operators.AddObject(
-                            Information.UBound(strArray4, 1), 1
-                                )
-                            ) + 1]);
-                            numArray = (float[])Microsoft.VisualBasic.CompilerServices.Utils.CopyArray(numArray, new float[Microsoft.VisualBasic.CompilerServices.Conversions.ToInteger(
-                            Microsoft.VisualBasic.CompilerServices.Operators.AddObject(
-                            Information.UBound(numArray, 1), 1
-                                )
-                            ) + 1]);
-                            strArray4[Information.UBound(strArray4, 1)] = linein.Split(new char[] { ' ' })[0];
+                            stateRanges = (string[])Utils.CopyArray(stateRanges, new string[Information.UBound(stateRanges, 1) + 2]);
+                            stateProbabilities = (float[])Utils.CopyArray(stateProbabilities, new float[Information.UBound(stateProbabilities, 1) + 2]);
+                            stateRanges[Information.UBound(stateRanges, 1)] = linein.Split(new char[] { ' ' })[0];
                             // Each state line is split on single spaces: field 0 is the range and
                             // field 1 its probability, scaled to a percentage, so 0.4321 becomes
                             // 43.21. Val reads only the leading number and returns 0 for text it
                             // cannot parse.
-                            numArray[Information.UBound(numArray, 1)] = (float)(Conversion.Val(linein.Split(new char[] { ' ' })[1]) * 100.0);
+                            stateProbabilities[Information.UBound(stateProbabilities, 1)] = (float)(Conversion.Val(linein.Split(new char[] { ' ' })[1]) * 100.0);
                             linein = sr.ReadLine();
                         }
-                        while (Microsoft.VisualBasic.CompilerServices.Operators.CompareString(linein, "", false) != 0);
+                        while (!string.IsNullOrEmpty(linein));
                         // The paired sort reorders the range names by ascending probability so
                         // that names and numbers stay aligned. The second sort leaves the already
                         // sorted probabilities unchanged.
-                        Array.Sort<float, string>(numArray, strArray4);
-                        Array.Sort<float>(numArray);
-                        int left = 1;
-                        int right = Information.UBound(numArray, 1);
+                        Array.Sort<float, string>(stateProbabilities, stateRanges);
+                        Array.Sort<float>(stateProbabilities);
                         // Slot 0 is the empty seed element, so after sorting it sits among the
                         // values. Counting i from 1 to UBound walks the array from the end,
                         // highest probability first. With values {0, 10, 60, 30} sorted to {0, 10,
                         // 30, 60}, it emits 60, 30, 10 and skips the 0.
-                        for (int i = left; i <= right; i = checked(i + 1))
+                        for (int i = 1; i <= Information.UBound(stateProbabilities, 1); i++)
                         {
-                            this.node_value[taxonNum] = this.node_value[taxonNum] + " " + strArray4[strArray4.Length - i] + " ";
-                            this.node_value[taxonNum] = this.node_value[taxonNum] + numArray[numArray.Length - i].ToString("F2");
+                            this.node_value[nodeIndex] = this.node_value[nodeIndex] + " " + stateRanges[stateRanges.Length - i] + " ";
+                            this.node_value[nodeIndex] = this.node_value[nodeIndex] + stateProbabilities[stateProbabilities.Length - i].ToString("F2");
                         }
                     }
                     linein = sr.ReadLine();
