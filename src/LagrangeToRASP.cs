@@ -200,94 +200,86 @@ namespace RASP
                 int index;
                 // Parsing starts at the first "(" and removes ";". Anything before the first
                 // parenthesis, such as a tree name, is ignored.
-                string s = treeline.Substring(treeline.IndexOf("("), treeline.Length - treeline.IndexOf("(")).Replace(";", "");
-                string str2 = "";
-                bool flag2 = false;
-                bool flag3 = false;
-                string str3 = "";
-                var text = s;
+                string tree = treeline.Substring(treeline.IndexOf("("), treeline.Length - treeline.IndexOf("(")).Replace(";", "");
+                string topology = "";
+                bool inNodeLabel = false;
+                string nodeLabels = "";
                 index = 0;
-                var length = text.Length;
             // This first pass keeps the text from each ")" up to the next ":", which is the
             // internal node label. Splitting on ")" puts the labels in the order their clades
             // close.
-            while (index < length)
+            while (index < tree.Length)
             {
-                var ch = text[index];
-                if (Microsoft.VisualBasic.CompilerServices.Operators.CompareString(Conversions.ToString(ch), ")", false) == 0)
-                    flag2 = true;
+                char ch = tree[index];
+                if (ch == ')')
+                    inNodeLabel = true;
 
-                if (Microsoft.VisualBasic.CompilerServices.Operators.CompareString(Conversions.ToString(ch), ":", false) == 0)
-                    flag2 = false;
-                if (flag2)
-                    str3 += Conversions.ToString(ch);
+                if (ch == ':')
+                    inNodeLabel = false;
+                if (inNodeLabel)
+                    nodeLabels += ch.ToString();
                 index++;
             }
-            this.node_list = str3.Split(new char[] { ')' });
-            flag2 = false;
-            var text2 = s;
+            this.node_list = nodeLabels.Split(new char[] { ')' });
+            bool skipping = false;
             index = 0;
-            int length2 = text2.Length;
             // This second pass drops branch lengths from ":" to the next delimiter. It also drops
             // node labels after ")", and keeps the parentheses, commas and tip names.
-            while (index < length2)
+            while (index < tree.Length)
             {
-                char ch2 = text2[index];
-                if (Microsoft.VisualBasic.CompilerServices.Operators.CompareString(Conversions.ToString(ch2), ":", false) == 0)
+                char ch = tree[index];
+                if (ch == ':')
                 {
-                    flag2 = true;
+                    skipping = true;
                 }
-                if (Microsoft.VisualBasic.CompilerServices.Operators.CompareString(Conversions.ToString(ch2), ",", false) == 0 | Microsoft.VisualBasic.CompilerServices.Operators.CompareString(Conversions.ToString(ch2), "(", false) == 0 | Microsoft.VisualBasic.CompilerServices.Operators.CompareString(Conversions.ToString(ch2), ")", false) == 0)
+                if (ch == ',' | ch == '(' | ch == ')')
                 {
-                    flag2 = false;
+                    skipping = false;
                 }
-                if (Microsoft.VisualBasic.CompilerServices.Operators.CompareString(Conversions.ToString(ch2), ")", false) == 0)
+                if (ch == ')')
                 {
-                    str2 = str2 + ch2.ToString();
-                    flag2 = true;
+                    topology = topology + ch.ToString();
+                    skipping = true;
                 }
-                if (!flag2)
+                if (!skipping)
                 {
-                    str2 = str2 + ch2.ToString();
+                    topology = topology + ch.ToString();
                 }
                 index++;
             }
             // The tip count is the number of commas plus one. This holds only for a fully
             // bifurcating tree, for example 3 commas for 4 tips.
-            ModuleVAR.taxon_num = str2.Length - str2.Replace(",", "").Length + 1;
+            ModuleVAR.taxon_num = topology.Length - topology.Replace(",", "").Length + 1;
             this.taxon_list = new string[ModuleVAR.taxon_num + 1];
-            int num3 = 1;
-            flag2 = true;
-            s = str2;
-            str2 = "";
-            var text3 = s;
+            int tipNumber = 1;
+            bool afterDelimiter = true;
+            tree = topology;
+            topology = "";
             index = 0;
-            int length3 = text3.Length;
-            while (index < length3)
+            while (index < tree.Length)
             {
-                var ch3 = text3[index];
-                if ((Microsoft.VisualBasic.CompilerServices.Operators.CompareString(Conversions.ToString(ch3), ",", false) == 0 | Microsoft.VisualBasic.CompilerServices.Operators.CompareString(Conversions.ToString(ch3), "(", false) == 0 | Microsoft.VisualBasic.CompilerServices.Operators.CompareString(Conversions.ToString(ch3), ")", false) == 0) |
-                    Microsoft.VisualBasic.CompilerServices.Operators.CompareString(Conversions.ToString(ch3), ")", false) == 0)
+                char ch = tree[index];
+                if (ch == ',' | ch == '(' | ch == ')')
                 {
                     // A delimiter closes a name only if name characters came just before it. Each
                     // tip name's end is marked with its running number, and that number is also
                     // the taxon_list slot its characters went into.
-                    if (!flag2)
+                    if (!afterDelimiter)
                     {
-                        str2 = str2 + num3.ToString();
-                        str2 = str2 + ch3.ToString();
-                        num3 = checked(num3 + 1);
+                        topology = topology + tipNumber.ToString();
+                        topology = topology + ch.ToString();
+                        tipNumber++;
                     }
                     else
                     {
-                        str2 = str2 + ch3.ToString();
+                        topology = topology + ch.ToString();
                     }
-                    flag2 = true;
+                    afterDelimiter = true;
                 }
                 else
                 {
-                    this.taxon_list[num3] += ch3.ToString();
-                    flag2 = false;
+                    this.taxon_list[tipNumber] += ch.ToString();
+                    afterDelimiter = false;
                 }
                 index++;
             }
