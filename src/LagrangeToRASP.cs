@@ -296,19 +296,17 @@ namespace RASP
                 // parse them again, neither after a parse that throws nor during the save dialog.
                 this.Timer1.Enabled = false;
                 this.read_lagrange(ModuleVAR.root_path + @"app\temp\results.txt");
-                int num3 = 1;
                 checked
                 {
-                    int num = ModuleVAR.taxon_num - 1;
-                    for (int i = num3; i <= num; i = checked(i + 1))
+                    for (int i = 1; i <= ModuleVAR.taxon_num - 1; i++)
                     {
                         // Nodes are numbered from taxon_num + 1, after the tips. A tree with n
                         // tips has n - 1 internal nodes.
                         this.rasp_result = this.rasp_result + "node " + (i + ModuleVAR.taxon_num).ToString() + " (LR):" + this.node_value[i] + "\r\n";
                     }
-                    StreamWriter writer2 = new StreamWriter(ModuleVAR.root_path + @"app\temp\rasp_results.txt");
-                    writer2.Write(this.rasp_result);
-                    writer2.Close();
+                    StreamWriter writer = new StreamWriter(ModuleVAR.root_path + @"app\temp\rasp_results.txt");
+                    writer.Write(this.rasp_result);
+                    writer.Close();
                     this.ProgressBar1.Value = 0;
                     SaveFileDialog dialog = new SaveFileDialog
                     {
@@ -327,15 +325,15 @@ namespace RASP
             }
             else
             {
-                int num = 0;
+                int fileNumber = 0;
                 // This finds the first missing n.lagrange, treating how many exist as progress.
                 // The progress value stops at 100 if the files outnumber taxon_num.
                 do
                 {
-                    num = checked(num + 1);
+                    fileNumber = checked(fileNumber + 1);
                 }
-                while (File.Exists(ModuleVAR.root_path + @"app\temp\" + num.ToString() + ".lagrange"));
-                this.ProgressBar1.Value = Math.Min(100, checked((int)Math.Round((double)((100 * num) / (double)ModuleVAR.taxon_num))));
+                while (File.Exists(ModuleVAR.root_path + @"app\temp\" + fileNumber.ToString() + ".lagrange"));
+                this.ProgressBar1.Value = Math.Min(100, checked((int)Math.Round(100 * fileNumber / (double)ModuleVAR.taxon_num)));
             }
         }
 
