@@ -97,8 +97,16 @@ namespace RASP
                     // Both arrays grow by one slot before each data line is stored, so index 0
                     // stays empty and taxa start at 1. That matches taxon_list, which is also
                     // 1-based.
-                    dataRanges = (string[])Utils.CopyArray(dataRanges, new string[Information.UBound(dataRanges, 1) + 2]);
-                    dataTaxa = (string[])Utils.CopyArray(dataTaxa, new string[Information.UBound(dataTaxa, 1) + 2]);
+                    dataRanges = (string[])Microsoft.VisualBasic.CompilerServices.Utils.CopyArray(dataRanges, new string[Microsoft.VisualBasic.CompilerServices.Conversions.ToInteger(
+                        Microsoft.VisualBasic.CompilerServices.Operators.AddObject(
+                            Information.UBound(dataRanges, 1), 1
+                        )
+                    ) + 1]);
+                    dataTaxa = (string[])Microsoft.VisualBasic.CompilerServices.Utils.CopyArray(dataTaxa, new string[Microsoft.VisualBasic.CompilerServices.Conversions.ToInteger(
+                        Microsoft.VisualBasic.CompilerServices.Operators.AddObject(
+                            Information.UBound(dataTaxa, 1), 1
+                        )
+                    ) + 1]);
                     dataTaxa[Information.UBound(dataTaxa, 1)] = dataLine.Split(new char[] { '\t' })[0];
                     dataRanges[Information.UBound(dataRanges, 1)] = dataLine.Split(new char[] { '\t' })[1];
                     dataLine = sr.ReadLine();
@@ -162,8 +170,16 @@ namespace RASP
                         float[] stateProbabilities = new float[1];
                         do
                         {
-                            stateRanges = (string[])Utils.CopyArray(stateRanges, new string[Information.UBound(stateRanges, 1) + 2]);
-                            stateProbabilities = (float[])Utils.CopyArray(stateProbabilities, new float[Information.UBound(stateProbabilities, 1) + 2]);
+                            stateRanges = (string[])Microsoft.VisualBasic.CompilerServices.Utils.CopyArray(stateRanges, new string[Microsoft.VisualBasic.CompilerServices.Conversions.ToInteger(
+                            Microsoft.VisualBasic.CompilerServices.Operators.AddObject(
+                            Information.UBound(stateRanges, 1), 1
+                                )
+                            ) + 1]);
+                            stateProbabilities = (float[])Microsoft.VisualBasic.CompilerServices.Utils.CopyArray(stateProbabilities, new float[Microsoft.VisualBasic.CompilerServices.Conversions.ToInteger(
+                            Microsoft.VisualBasic.CompilerServices.Operators.AddObject(
+                            Information.UBound(stateProbabilities, 1), 1
+                                )
+                            ) + 1]);
                             stateRanges[Information.UBound(stateRanges, 1)] = linein.Split(new char[] { ' ' })[0];
                             // Each state line is split on single spaces: field 0 is the range and
                             // field 1 its probability, scaled to a percentage, so 0.4321 becomes
